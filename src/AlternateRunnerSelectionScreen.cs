@@ -146,8 +146,7 @@ namespace Spacewar
             
             SpriteBatch.End();
 
-            device.RenderState.DepthBufferWriteEnable = false;
-            device.RenderState.DepthBufferEnable = false;
+            device.DepthStencilState = DepthStencilState.None;
 
             base.Render();
         }

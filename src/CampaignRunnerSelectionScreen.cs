@@ -128,8 +128,7 @@ namespace Spacewar
 
             SpriteBatch.End();
 
-            device.RenderState.DepthBufferWriteEnable = false; // disable so the sprites render properly
-            device.RenderState.DepthBufferEnable = false;
+            device.DepthStencilState = DepthStencilState.None; // disable so the sprites render properly
             base.Render();
         }
 

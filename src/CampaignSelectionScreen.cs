@@ -139,8 +139,7 @@ namespace Spacewar
 
 
             // Depth reads and writes stay off for whatever base.Render draws after this.
-            device.RenderState.DepthBufferWriteEnable = false;
-            device.RenderState.DepthBufferEnable = false;
+            device.DepthStencilState = DepthStencilState.None;
 
             base.Render();
         }

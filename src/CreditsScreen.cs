@@ -49,8 +49,7 @@ namespace Spacewar
             SpriteBatch.End();
 
             // Depth is switched off after the sprites so base.Render draws over this page.
-            device.RenderState.DepthBufferWriteEnable = false;
-            device.RenderState.DepthBufferEnable = false;
+            device.DepthStencilState = DepthStencilState.None;
             base.Render();
         }
 

@@ -219,8 +219,7 @@ namespace Spacewar
 
             SpriteBatch.End();
             // Turns depth off after the sprite pass, as the main menu does.
-            device.RenderState.DepthBufferWriteEnable = false;
-            device.RenderState.DepthBufferEnable = false;
+            device.DepthStencilState = DepthStencilState.None;
             
             base.Render();
         }

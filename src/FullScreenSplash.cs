@@ -68,9 +68,9 @@ namespace Spacewar
             IGraphicsDeviceService graphicsService = (IGraphicsDeviceService)this.GameInstance.Services.GetService(typeof(IGraphicsDeviceService));
             GraphicsDevice device = graphicsService.GraphicsDevice;
 
-            this.SpriteBatch.Begin(SpriteBlendMode.None);
+            this.SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.Opaque);
 
-            device.RenderState.DepthBufferWriteEnable = false;            
+            device.DepthStencilState = DepthStencilState.DepthRead;
             // The texture is requested from the content manager every frame, and blending is off,
             // so the image replaces what was drawn before.
             this.SpriteBatch.Draw(RunnerGame.ContentManager.Load<Texture2D>(RunnerGame.Settings.MediaPath + this.textureName), Vector2.Zero, Color.White);

@@ -103,8 +103,7 @@ namespace Spacewar
 				SpriteBatch.DrawString(RunnerGame.scoreFont, "Trial\nPress X to buy the full game.", spot, Color.White);
 			}
 			SpriteBatch.End();
-			device.RenderState.DepthBufferWriteEnable = false;
-			device.RenderState.DepthBufferEnable = false;
+			device.DepthStencilState = DepthStencilState.None;
 
 			base.Render();
 		}

@@ -147,8 +147,7 @@ namespace Spacewar
 
             this.SpriteBatch.End();
 
-            this.device.RenderState.DepthBufferWriteEnable = false;
-            this.device.RenderState.DepthBufferEnable = false;
+            this.device.DepthStencilState = DepthStencilState.None;
         
 			base.Render();
         }

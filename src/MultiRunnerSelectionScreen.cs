@@ -138,8 +138,7 @@ namespace Spacewar
 
             // Depth is switched off after the sprite batch ends, so later screens draw without
             // depth testing.
-            this.device.RenderState.DepthBufferWriteEnable = false;
-            this.device.RenderState.DepthBufferEnable = false;
+            this.device.DepthStencilState = DepthStencilState.None;
         
 			base.Render();
         }

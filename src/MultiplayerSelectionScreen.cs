@@ -122,8 +122,7 @@ namespace Spacewar
 
             // SpriteBatch changes render state, so depth testing and writing are switched off
             // afterwards for the drawing that follows.
-            device.RenderState.DepthBufferWriteEnable = false;
-            device.RenderState.DepthBufferEnable = false;
+            device.DepthStencilState = DepthStencilState.None;
 
             base.Render();
         }

@@ -328,8 +328,7 @@ namespace Spacewar
             SpriteBatch.End();
             // SpriteBatch leaves depth state changed, and 3D drawing in the base render depends on
             // it being cleared.
-            device.RenderState.DepthBufferWriteEnable = false; // disable so the sprites render properly
-            device.RenderState.DepthBufferEnable = false;
+            device.DepthStencilState = DepthStencilState.None; // disable so the sprites render properly
             base.Render();
         }
 

@@ -137,8 +137,7 @@ namespace Spacewar
 
             // Depth testing and depth writes are turned off after the sprite batch, before
             // base.Render runs.
-            device.RenderState.DepthBufferWriteEnable = false;
-            device.RenderState.DepthBufferEnable = false;
+            device.DepthStencilState = DepthStencilState.None;
 
             base.Render();
         }

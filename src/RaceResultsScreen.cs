@@ -449,8 +449,7 @@ namespace Spacewar
             SpriteBatch.End();
             // Depth is turned off after the sprite batch so base.Render draws over it without
             // depth testing.
-            device.RenderState.DepthBufferWriteEnable = false;
-            device.RenderState.DepthBufferEnable = false;
+            device.DepthStencilState = DepthStencilState.None;
             base.Render();
         }
         public override GameState Update(TimeSpan time, TimeSpan elapsedTime)

@@ -179,8 +179,7 @@ namespace Spacewar
 
             // Depth testing is switched off after the sprite pass so base.Render draws on top of
             // the menu without being hidden by depth values.
-            device.RenderState.DepthBufferWriteEnable = false;
-            device.RenderState.DepthBufferEnable = false;
+            device.DepthStencilState = DepthStencilState.None;
             base.Render();
         }
 

@@ -6,7 +6,6 @@ using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 
-using LOLRunner;
 
 namespace Spacewar
 {
@@ -123,8 +122,7 @@ namespace Spacewar
 
             SpriteBatch.End();
 
-            device.RenderState.DepthBufferWriteEnable = false;
-            device.RenderState.DepthBufferEnable = false;
+            device.DepthStencilState = DepthStencilState.None;
             base.Render();
         }
 

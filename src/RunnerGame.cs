@@ -60,7 +60,6 @@ namespace Spacewar
         private GraphicsDeviceManager graphics;
         private bool enableDrawScaling;
         private RenderTarget2D drawBuffer;
-        private DepthStencilBuffer drawDepthBuffer;
         private SpriteBatch spriteBatch;
 
         // Screen state
@@ -171,10 +170,11 @@ namespace Spacewar
         // Prepare graphics device settings. If we are scaled, we peel off the depth buffer.
         private void PreparingDeviceSettings(Object sender, PreparingDeviceSettingsEventArgs e)
         {
-            // With scaling on, the back buffer gets no depth buffer of its own; BeginDrawScaling
-            // binds the fixed-size drawDepthBuffer instead. With scaling off, the back buffer must
-            // keep its automatic one, because Draw clears the depth buffer every frame.
-            e.GraphicsDeviceInformation.PresentationParameters.EnableAutoDepthStencil = !enableDrawScaling;
+            // With scaling on, the back buffer gets no depth buffer of its own; drawBuffer carries
+            // the fixed-size one instead. With scaling off, the back buffer must keep its own,
+            // because Draw clears the depth buffer every frame.
+            if (enableDrawScaling)
+                e.GraphicsDeviceInformation.PresentationParameters.DepthStencilFormat = DepthFormat.None;
         }
 
         /// <summary>
@@ -484,24 +484,17 @@ namespace Spacewar
             {
                 PresentationParameters pp = graphics.GraphicsDevice.PresentationParameters;
 
-                // The offscreen frame is always 1280x720 and uses the back buffer's multisampling.
-                // The depth buffer below matches that size and those settings so the two can be
-                // bound together.
+                // The offscreen frame is always 1280x720 and uses the back buffer's multisampling,
+                // with a depth buffer of its own in the graphics manager's preferred format.
                 drawBuffer = new RenderTarget2D(
                     graphics.GraphicsDevice,
                     FixedDrawingWidth,
                     FixedDrawingHeight,
-                    1,
+                    false,
                     SurfaceFormat.Color,
-                    pp.MultiSampleType,
-                    pp.MultiSampleQuality);
-                drawDepthBuffer = new DepthStencilBuffer(
-                    graphics.GraphicsDevice,
-                    FixedDrawingWidth,
-                    FixedDrawingHeight,
-                    pp.AutoDepthStencilFormat,
-                    pp.MultiSampleType,
-                    pp.MultiSampleQuality);
+                    graphics.PreferredDepthStencilFormat,
+                    pp.MultiSampleCount,
+                    RenderTargetUsage.DiscardContents);
 
                 spriteBatch = new SpriteBatch(graphics.GraphicsDevice);
             }
@@ -516,12 +509,6 @@ namespace Spacewar
 
             // Each field is nulled after disposal so the drawBuffer checks in BeginDrawScaling and
             // EndDrawScaling skip the scaling path.
-            if (drawDepthBuffer != null)
-            {
-                drawDepthBuffer.Dispose();
-                drawDepthBuffer = null;
-            }
-
             if (drawBuffer != null)
             {
                 drawBuffer.Dispose();
@@ -548,8 +535,7 @@ namespace Spacewar
 
             if (enableDrawScaling && drawBuffer != null)
             {
-                graphics.GraphicsDevice.SetRenderTarget(0, drawBuffer);
-                graphics.GraphicsDevice.DepthStencilBuffer = drawDepthBuffer;
+                graphics.GraphicsDevice.SetRenderTarget(drawBuffer);
             }
         }
 
@@ -561,11 +547,8 @@ namespace Spacewar
                 return;
             }
 
-            // Disconnect the depth buffer since we are drawing to the backbuffer now.
-            graphics.GraphicsDevice.DepthStencilBuffer = null;
-
             // Set our render target to the screen
-            graphics.GraphicsDevice.SetRenderTarget(0, null);
+            graphics.GraphicsDevice.SetRenderTarget(null);
 
             PresentationParameters pp = graphics.GraphicsDevice.PresentationParameters;
 
@@ -604,11 +587,10 @@ namespace Spacewar
             graphics.GraphicsDevice.Clear(ClearOptions.Target, Color.Black, 1.0f, 0);
 
             // Draw scaled image
-            spriteBatch.Begin(SpriteBlendMode.None, SpriteSortMode.Deferred, SaveStateMode.None);
-            // The texture is read only after SetRenderTarget(0, null) above. XNA fills a render
-            // target's texture when the target is unset, and reading it while it is still bound is
-            // not allowed.
-            spriteBatch.Draw(drawBuffer.GetTexture(), destRect, Color.White);
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.Opaque);
+            // The render target is read only after SetRenderTarget(null) above; reading it while
+            // it is still bound is not allowed.
+            spriteBatch.Draw(drawBuffer, destRect, Color.White);
             spriteBatch.End();
         }
     }

@@ -1,0 +1,124 @@
+using System;
+using System.Collections.Concurrent;
+using System.IO;
+using System.Reflection;
+using System.Runtime.ExceptionServices;
+using System.Threading;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
+using Xunit;
+
+namespace Spacewar.Tests
+{
+    /// <summary>
+    /// One RunnerGame for all tests, started as Program starts it (Initialize, LoadContent,
+    /// BeginRun) and owned by one thread, because its graphics context belongs to the thread that
+    /// made it. Saved games go to a fresh folder.
+    /// </summary>
+    public class GameFixture : IDisposable
+    {
+        readonly BlockingCollection<Action> work = new BlockingCollection<Action>();
+        internal RunnerGame Game;
+        internal readonly string DataFolder = Path.Combine(Path.GetTempPath(), "runner-tests-" + Guid.NewGuid().ToString("N"));
+        TimeSpan total = TimeSpan.Zero;
+
+        public GameFixture()
+        {
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", DataFolder);
+            new Thread(() => { foreach (Action action in work.GetConsumingEnumerable()) action(); }) { IsBackground = true }.Start();
+            Run(() => { Game = new RunnerGame(); Game.RunOneFrame(); });
+        }
+
+        /// <summary>
+        /// Runs a test body on the game's thread and rethrows what it throws.
+        /// </summary>
+        public void Run(Action action)
+        {
+            Exception error = null;
+            using (ManualResetEventSlim done = new ManualResetEventSlim())
+            {
+                work.Add(() => { try { action(); } catch (Exception e) { error = e; } done.Set(); });
+                done.Wait();
+            }
+            if (error != null)
+                ExceptionDispatchInfo.Capture(error).Throw();
+        }
+
+        internal static Screen Screen
+        {
+            get { return (Screen)typeof(RunnerGame).GetField("currentScreen", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null); }
+        }
+
+        internal static T Field<T>(object owner, string name)
+        {
+            Type type = owner as Type ?? owner.GetType();
+            FieldInfo field = null;
+            for (; field == null; type = type.BaseType)
+                field = type.GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static);
+            return (T)field.GetValue(owner is Type ? null : owner);
+        }
+
+        /// <summary>
+        /// One frame as RunnerGame.Update runs it, with these keys held: the pads read the keys,
+        /// the current screen updates and its next state is entered.
+        /// </summary>
+        internal GameState Frame(double seconds, params Keys[] keys)
+        {
+            TimeSpan elapsed = TimeSpan.FromSeconds(seconds);
+            total += elapsed;
+            XInputHelper.Update(Game, new KeyboardState(keys));
+            GameState next = Screen.Update(total, elapsed);
+            if (next != GameState.None)
+                Game.ChangeState(next);
+            return next;
+        }
+
+        /// <summary>
+        /// Presses and releases the keys, one frame each; returns the state the press led to.
+        /// </summary>
+        internal GameState Press(params Keys[] keys)
+        {
+            GameState next = Frame(0.016, keys);
+            Frame(0.016);
+            return next;
+        }
+
+        /// <summary>
+        /// Enters a state the way the game does, from a released keyboard.
+        /// </summary>
+        internal void Enter(GameState state)
+        {
+            Frame(0.016);
+            Game.ChangeState(state);
+        }
+
+        /// <summary>
+        /// Draws the current screen into a 1280x720 frame and returns its pixels.
+        /// </summary>
+        internal Color[] Render()
+        {
+            GraphicsDevice device = Game.GraphicsDevice;
+            using (RenderTarget2D frame = new RenderTarget2D(device, 1280, 720))
+            {
+                device.SetRenderTarget(frame);
+                Screen.Render();
+                device.SetRenderTarget(null);
+                Color[] pixels = new Color[1280 * 720];
+                frame.GetData(pixels);
+                return pixels;
+            }
+        }
+
+        public void Dispose()
+        {
+            Run(() => Game.Dispose());
+            work.CompleteAdding();
+        }
+    }
+
+    [CollectionDefinition("game")]
+    public class GameCollection : ICollectionFixture<GameFixture>
+    {
+    }
+}
