@@ -60,7 +60,7 @@ namespace Spacewar
 
         /// <summary>
         /// Saves only when the race type has a best-times table. For example a 2-player alternate
-        /// random race of length 100 becomes "r2-alt-100.run"; a name not in BestTimesFileNames is
+        /// random race of length 100 becomes "2-alt-r100.run"; a name not in BestTimesFileNames is
         /// not saved.
         /// </summary>
         public override void SaveFinishTime()
@@ -69,18 +69,18 @@ namespace Spacewar
             {
                 String fileName = raceLength + ".run";
 
+                if (RunnerGame.randomButtons)
+                {
+                    // The "r" goes in front of the length, before the team prefixes, and the
+                    // parsing in FastestTimesScreen depends on that order.
+                    fileName = "r" + fileName;
+                }
                 // A single-player list keeps the plain "100.run" style name, the same as a solo
                 // race.
                 if (playerIndex.Count > 1)
                 {
                     fileName = "alt-" + fileName;
                     fileName = playerIndex.Count.ToString() + "-" + fileName;
-                }
-                if (RunnerGame.randomButtons)
-                {
-                    // The "r" prefix goes on last, in front of the player count, and the parsing
-                    // in FastestTimesScreen depends on that order.
-                    fileName = "r" + fileName;
                 }
                 foreach (String s in RunnerGame.BestTimesFileNames)
                 {
@@ -151,13 +151,7 @@ namespace Spacewar
                     {
                         if (leg == Leg.ALeg)
                         {
-                            // For A, X and Y a right button from the wrong player is ignored, not
-                            // penalised, because TryStep is only reached on the player's own turn.
-                            // B goes through TryStep directly, so a wrong-turn B steps back.
-                            if (playerIndex[currentPlayer] == pi)
-                            {
-                                TryStep(pi);
-                            }
+                            TryStep(pi);
                         }
                         else
                         {
@@ -168,10 +162,7 @@ namespace Spacewar
                     {
                         if (leg == Leg.XLeg)
                         {
-                            if (playerIndex[currentPlayer] == pi)
-                            {
-                                TryStep(pi);
-                            }
+                            TryStep(pi);
                         }
                         else
                         {
@@ -182,10 +173,7 @@ namespace Spacewar
                     {
                         if (leg == Leg.YLeg)
                         {
-                            if (playerIndex[currentPlayer] == pi)
-                            {
-                                TryStep(pi);
-                            }
+                            TryStep(pi);
                         }
                         else
                         {

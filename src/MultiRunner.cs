@@ -38,20 +38,20 @@ namespace Spacewar
         /// <summary>
         /// Saves only finished runs, and only when the built file name is one of the known
         /// best-times files. For example, two players in a random-button race of length 100 use
-        /// "r2-100.run", and a single player in a normal race uses "100.run".
+        /// "2-r100.run", and a single player in a normal race uses "100.run".
         /// </summary>
         public override void SaveFinishTime()
         {
             if (finished)
             {
                 String fileName = raceLength + ".run";
-                if (playerIndex.Count > 1)
-                {
-                    fileName = playerIndex.Count.ToString() + "-" + fileName;
-                }
                 if (RunnerGame.randomButtons)
                 {
                     fileName = "r" + fileName;
+                }
+                if (playerIndex.Count > 1)
+                {
+                    fileName = playerIndex.Count.ToString() + "-" + fileName;
                 }
 
                 //Update leaderboards

@@ -98,21 +98,21 @@ namespace Spacewar
             }
         }
         /// <summary>
-        /// Team races use files like "3-relay-50.run", prefixed with "r" for random buttons;
-        /// one-player relays share the solo file name.
+        /// Team races use files like "3-relay-50.run", with "r" before the length for random
+        /// buttons ("3-relay-r50.run"); one-player relays share the solo file name.
         /// </summary>
         public override void SaveFinishTime() // On finish, saves the finish time
         {
             if (finished)
             {
                 string fileName = raceLength.ToString() + ".run";
+                if (RunnerGame.randomButtons)
+                    fileName = "r" + fileName;
                 if (playerIndex.Count > 1)
                 {
                     fileName = "relay-" + fileName;
                     fileName = playerIndex.Count.ToString() + "-" + fileName;
                 }
-                if (RunnerGame.randomButtons)
-                    fileName = "r" + fileName;
                 foreach (string s in RunnerGame.BestTimesFileNames)
                 {
                     if (s == fileName)
@@ -229,10 +229,7 @@ namespace Spacewar
                         {
                             if (leg == Leg.ALeg)
                             {
-                                if (playerIndex[currentPlayer] == pi)
-                                {
-                                    TryStep(pi);
-                                }
+                                TryStep(pi);
                             }
                             else
                             {
@@ -243,10 +240,7 @@ namespace Spacewar
                         {
                             if (leg == Leg.XLeg)
                             {
-                                if (playerIndex[currentPlayer] == pi)
-                                {
-                                    TryStep(pi);
-                                }
+                                TryStep(pi);
                             }
                             else
                             {
@@ -257,10 +251,7 @@ namespace Spacewar
                         {
                             if (leg == Leg.YLeg)
                             {
-                                if (playerIndex[currentPlayer] == pi)
-                                {
-                                    TryStep(pi);
-                                }
+                                TryStep(pi);
                             }
                             else
                             {
