@@ -286,7 +286,7 @@ namespace Spacewar
                     int index = 0;
                     foreach (PlayerIndex j in runnerInfo.playerIndex)
                     {
-                        if (XInputHelper.GamePads[j].XPressed)
+                        if ((int)j == i && XInputHelper.GamePads[j].XPressed)
                         {
                             // Both the shared colour and the presser's own colour step forward, so
                             // the team look and the relay look each advance.
@@ -315,7 +315,7 @@ namespace Spacewar
                     int index = 0;
                     foreach (PlayerIndex j in runnerInfo.playerIndex)
                     {
-                        if (XInputHelper.GamePads[j].YPressed)
+                        if ((int)j == i && XInputHelper.GamePads[j].YPressed)
                         {
                             runnerInfo.textureIndex++;
 

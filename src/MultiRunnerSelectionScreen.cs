@@ -245,14 +245,12 @@ namespace Spacewar
                     }
                 }
 
-                // These colour and character checks sit inside the per-pad loop, so a press is
-                // counted once for each of the four pads. An even number of steps can leave the
-                // value where it started.
+                // Only pad i's own press counts here, so each press changes its team once.
                 foreach (MultiRunnerInfo runnerInfo in RunnerGame.multiRunners)
                 {
                     foreach (PlayerIndex j in runnerInfo.playerIndex)
                     {
-                        if (XInputHelper.GamePads[j].XPressed)
+                        if ((int)j == i && XInputHelper.GamePads[j].XPressed)
                         {
                             runnerInfo.colorIndex++;
 
@@ -268,7 +266,7 @@ namespace Spacewar
                 {
                     foreach (PlayerIndex j in runnerInfo.playerIndex)
                     {
-                        if (XInputHelper.GamePads[j].YPressed)
+                        if ((int)j == i && XInputHelper.GamePads[j].YPressed)
                         {
                             runnerInfo.textureIndex++;
 

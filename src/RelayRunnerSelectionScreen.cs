@@ -256,14 +256,14 @@ namespace Spacewar
 
                 // X to change color
                 int count = 0;
-                // Checks every member's own pad rather than pad i, so each player can only
-                // recolour themselves.
+                // Checks pad i against each member, so each player can only recolour themselves,
+                // once per press.
                 foreach (RelayRunnerInfo runner in RunnerGame.relayRunners)
                 {
                     int playerIndex = 0;
                     foreach (PlayerIndex index in runner.playerIndex)
                     {
-                        if (XInputHelper.GamePads[index].XPressed)
+                        if ((int)index == i && XInputHelper.GamePads[index].XPressed)
                         {
                             // Color up.
                             runner.colorIndexes[playerIndex]++;
@@ -287,7 +287,7 @@ namespace Spacewar
                     int playerIndex = 0;
                     foreach (PlayerIndex index in runner.playerIndex)
                     {
-                        if (XInputHelper.GamePads[index].YPressed)
+                        if ((int)index == i && XInputHelper.GamePads[index].YPressed)
                         {
                             // Character up.
                             runner.textureIndexes[playerIndex]++;
