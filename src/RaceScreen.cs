@@ -102,13 +102,13 @@ namespace Spacewar
                 currentY += 100;
             }
 
-            // The 0.05 passed to every computer runner is a fixed value for all of them.
+            // Each computer runner steps wrong with its campaign opponent's own randomFactor.
             foreach (ComputerRunnerInfo runnerInfo in RunnerGame.computerRunners)
             {
                 runners.Add(new ComputerRunner(game, this, raceLength,
                     new Vector3(startPosition.X, currentY, startPosition.Z),
                     new Vector3(finishPosition.X, currentY, finishPosition.Z),
-                    runnerInfo, .05));
+                    runnerInfo, runnerInfo.randomFactor));
                 currentY += 100;
             }
 
