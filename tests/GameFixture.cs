@@ -1,10 +1,12 @@
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
 using System.Threading;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
@@ -91,6 +93,50 @@ namespace Spacewar.Tests
         {
             Frame(0.016);
             Game.ChangeState(state);
+        }
+
+        /// <summary>
+        /// The keys of pad One's and pad Two's A, B, X and Y, in Leg order.
+        /// </summary>
+        internal static readonly Keys[][] LegKeys = { new[] { Keys.J, Keys.K, Keys.U, Keys.I }, new[] { Keys.F, Keys.G, Keys.R, Keys.T } };
+
+        /// <summary>
+        /// Starts a test from the main menu, in the trial or the full game, with that many campaign
+        /// levels unlocked and regular buttons.
+        /// </summary>
+        internal void Reset(bool trial, int levelsUnlocked = 0)
+        {
+            Guide.SimulateTrialMode = trial;
+            RunnerGame.levelsUnlockedData = new Leaderboards.LevelsUnlockedData(levelsUnlocked);
+            Unlockables.LoadUnlockables();
+            Campaign.LoadCampaign();
+            RunnerGame.randomButtons = false;
+            Enter(GameState.MainMenu);
+        }
+
+        /// <summary>
+        /// The runners of the race on screen.
+        /// </summary>
+        internal static List<Runner> Runners
+        {
+            get { return Field<List<Runner>>(Screen, "runners"); }
+        }
+
+        /// <summary>
+        /// Presses, on pad One (0) or Two (1), the button the runner waits for.
+        /// </summary>
+        internal GameState Step(Runner runner, int pad)
+        {
+            return Press(LegKeys[pad][(int)runner.leg]);
+        }
+
+        /// <summary>
+        /// Runs the countdown down, so the race clock runs.
+        /// </summary>
+        internal void PassCountdown()
+        {
+            Frame(5.0);
+            Frame(0.1);
         }
 
         /// <summary>
