@@ -47,7 +47,7 @@ namespace Spacewar
 		/// </summary>
 		private String[] menuSelections = { "Campaign", "Multiplayer", "World Records", "Credits", "Quit" };
 
-		private GameState[] menuSelectionValues = { GameState.CampaignSelection, GameState.RaceSelection, GameState.FastestTimes, GameState.Credits, GameState.Credits };
+		private GameState[] menuSelectionValues = { GameState.CampaignSelection, GameState.MultiplayerSelection, GameState.FastestTimes, GameState.Credits, GameState.Credits };
 
 		public MainmenuScreen(Game game)
 			: base(game)
