@@ -24,6 +24,7 @@ namespace Spacewar
         CampaignRunnerSelection,
         Credits,
         MultiplayerSelection,
+        NetworkRaceSelection,
         NetworkRunnerSelection,
     }
 

@@ -186,21 +186,19 @@ namespace Spacewar
                 if (showMessageScreen)
                 {
                     // This completion check sits inside the per-pad loop, but clearing asyncResult
-                    // afterwards means the handler runs at most once per operation.
+                    // first means the handler runs at most once per operation.
                     if ((asyncResult != null) && (asyncResult.IsCompleted))
                     {
-                        // FindSession never assigns a handler, so a join search can still run
-                        // whichever handler an earlier operation left behind, or none.
-                        if (OperationCompleted != null)
-                            OperationCompleted.Invoke(this, new OperationCompletedEventArgs(asyncResult));
-
-                        // The message box is cleared after the handler runs, so a handler that
-                        // sets its own message or starts a follow-up operation has its box hidden
-                        // straight away. The new asyncResult it stored is also set back to null,
-                        // so that follow-up is never polled.
+                        // The message box is cleared before the handler runs, so a handler that
+                        // sets its own message or starts a follow-up operation keeps its box, and
+                        // the new asyncResult it stores is polled.
+                        IAsyncResult completedResult = asyncResult;
                         showMessageScreen = false;
                         messageText = "";
                         asyncResult = null;
+
+                        if (OperationCompleted != null)
+                            OperationCompleted.Invoke(this, new OperationCompletedEventArgs(completedResult));
                     }
 
                     // Cancelling only hides the box and drops the reference; the network operation
@@ -341,8 +339,8 @@ namespace Spacewar
         }
 
         /// <summary>
-        /// Starts a search but stores no completion handler, so OperationCompleted keeps whatever
-        /// an earlier operation assigned.
+        /// Starts a search of the given type for one local gamer; like quick match, it joins the
+        /// first result through QuickMatchSearchCompleted.
         /// </summary>
         private void FindSession(NetworkSessionType sessionType)
         {
@@ -353,6 +351,9 @@ namespace Spacewar
 
                 showMessageScreen = true;
                 messageText = "Searching for a session...";
+
+                OperationCompleted =
+                    new EventHandler<OperationCompletedEventArgs>(QuickMatchSearchCompleted);
             }
             catch (NetworkException ne)
             {
@@ -502,15 +503,22 @@ namespace Spacewar
         #region HelperScreenTransitions
 
         /// <summary>
-        /// Marks the network game as ready so the next Update leaves this screen. The session
-        /// object itself is not stored here.
+        /// Stores the session for the lobby and the race, gives the lobby one runner per local
+        /// pad, and marks the network game as ready so the next Update leaves this screen for the
+        /// network race options, which lead on to the lobby.
         /// </summary>
         private void LoadLobbyScreen(NetworkSession networkSession)
         {
             if (networkSession != null)
             {
+                RunnerGame.networkSession = networkSession;
+                RunnerGame.ClearRunnerInfo();
+                for (int j = 0; j < 4; j++)
+                {
+                    RunnerGame.humanRunners.Add(new HumanRunnerInfo(0, 0, (PlayerIndex)j, false));
+                }
                 successfulNetworkGame = true;
-                networkGameState = GameState.NetworkRunnerSelection;
+                networkGameState = GameState.NetworkRaceSelection;
             }
         }
 

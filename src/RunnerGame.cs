@@ -432,6 +432,12 @@ namespace Spacewar
                 currentScreen = new MultiplayerSelectionScreen(this);
                 gameState = GameState.MultiplayerSelection;
             }
+            else if (NextState == GameState.NetworkRaceSelection)
+            {
+                currentScreen.Shutdown();
+                currentScreen = new NetworkRaceSelection(this);
+                gameState = GameState.NetworkRaceSelection;
+            }
             else if (NextState == GameState.NetworkRunnerSelection)
             {
                 campaign = false;
