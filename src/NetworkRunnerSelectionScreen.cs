@@ -8,6 +8,7 @@ using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Net;
 
 using Spacewar;
 
@@ -184,9 +185,17 @@ namespace Spacewar
                     }
                 }
                 // Start from any controller leaves at once, and the later controllers are not
-                // handled this frame. No joined player is needed.
+                // handled this frame. No joined player is needed. The host starts the session's
+                // game, and every remote gamer gets its runner.
                 if (XInputHelper.GamePads[(PlayerIndex)i].StartPressed)
                 {
+                    if (RunnerGame.networkSession.IsHost)
+                        RunnerGame.networkSession.StartGame();
+                    foreach (NetworkGamer gamer in RunnerGame.networkSession.AllGamers)
+                    {
+                        if (!gamer.IsLocal)
+                            RunnerGame.onlineRunners.Add(new RunnerData(0, 0, gamer).OnlineRunnerInfo);
+                    }
                     return GameState.NetworkRacing;
                 }
                 if (XInputHelper.GamePads[(PlayerIndex)i].BackPressed)

@@ -92,11 +92,13 @@ namespace Spacewar
         #region Constructor
 
         /// <summary>
-        /// Both stored bytes are still 0 when the property setter runs, so the new OnlineRunnerInfo
-        /// ends up with colour 0 and texture 0, not the arguments.
+        /// The colour and texture go through their setters first, so the new OnlineRunnerInfo
+        /// takes them on, and an index past its list throws.
         /// </summary>
         public RunnerData(int iColorIndex, int iTextureIndex, NetworkGamer iNetworkGamer)
         {
+            this.RunnerColor = (byte)iColorIndex;
+            this.RunnerTextureIndex = (byte)iTextureIndex;
             this.OnlineRunnerInfo = new OnlineRunnerInfo(iColorIndex, iTextureIndex, iNetworkGamer, true);
         }
 
