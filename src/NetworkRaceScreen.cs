@@ -144,6 +144,8 @@ namespace Spacewar
                 onlineRunners.Add(new OnlineRunner(game, this, raceLength, new Vector3(startPosition.X, position, startPosition.Z), new Vector3(finishPosition.X, position, finishPosition.Z), info));
                 position += 150;
             }
+
+            Initialize();
         }
 
         /// <summary>
@@ -242,11 +244,9 @@ namespace Spacewar
                         case PacketTypes.RunnerPosition:
                             if (sender != null)
                             {
-                                // The position is taken from the sender's Tag, not from the packet
-                                // body, so only the type field of the payload is read here. A Tag
-                                // that is not a RunnerPosition gives null and the packet is
-                                // ignored.
-                                data = sender.Tag as RunnerPosition?;
+                                // The steps follow the type, as RunnerPosition.Serialize wrote
+                                // them.
+                                data = new RunnerPosition(packetReader);
 
                                 if (data != null)
                                 {

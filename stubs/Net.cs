@@ -47,8 +47,6 @@ namespace Microsoft.Xna.Framework.Net
         {
             get { return this is LocalNetworkGamer; }
         }
-
-        public object Tag { get; set; }
     }
 
     public class LocalNetworkGamer : NetworkGamer
