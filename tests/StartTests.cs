@@ -4,6 +4,7 @@ using System.Reflection;
 using System.Xml.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
+using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
 
@@ -39,7 +40,7 @@ namespace Spacewar.Tests
             fixture.Run(() =>
             {
                 RunnerGame game = fixture.Game;
-                game.ChangeState(GameState.MainMenu);
+                fixture.Reset(trial: true);
                 for (int i = 0; i < 5; i++)
                     game.Tick();
 
@@ -71,6 +72,10 @@ namespace Spacewar.Tests
                     Assert.IsType<CreditsScreen>(GameFixture.Screen);
                     Assert.Equal(GameState.MainMenu, fixture.Press(back));
                 }
+
+                // X offers the full game, but no purchase happens through the store stand-in.
+                fixture.Press(Keys.U);
+                Assert.True(Guide.IsTrialMode);
 
                 // Up from the first entry wraps to Quit, which ends the program.
                 fixture.Press(Keys.Up);
