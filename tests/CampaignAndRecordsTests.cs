@@ -80,9 +80,7 @@ namespace Spacewar.Tests
                 fixture.Press(Keys.Enter);
                 Runner runner = GameFixture.Runners[0];
                 fixture.PassCountdown();
-                while (!runner.finished)
-                    fixture.Step(runner, 0);
-                fixture.Frame(0.016);
+                fixture.Finish(runner, 0);
                 Assert.Equal(GameState.RaceResults, RunnerGame.GameState);
 
                 const int table = 9;

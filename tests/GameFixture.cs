@@ -131,6 +131,17 @@ namespace Spacewar.Tests
         }
 
         /// <summary>
+        /// Steps the runner with these pads in turn until it finishes, then lets one more frame
+        /// pass, in which the race screen moves on once every runner has finished.
+        /// </summary>
+        internal void Finish(Runner runner, params int[] pads)
+        {
+            for (int turn = 0; !runner.finished; turn++)
+                Step(runner, pads[turn % pads.Length]);
+            Frame(0.016);
+        }
+
+        /// <summary>
         /// Runs the countdown down, so the race clock runs.
         /// </summary>
         internal void PassCountdown()

@@ -170,9 +170,7 @@ namespace Spacewar.Tests
                 fixture.Step(relay, 0);
                 Assert.Equal(26, relay.stepsTaken);
                 fixture.Render();
-                while (!relay.finished)
-                    fixture.Step(relay, 1);
-                fixture.Frame(0.016);
+                fixture.Finish(relay, 1);
                 Assert.Equal(GameState.RaceResults, RunnerGame.GameState);
                 Assert.True(team.finishTime > team.splits[0]);
                 Assert.Equal("Player 1 + Player 2", BestName("2-relay-r50.run"));
@@ -207,12 +205,7 @@ namespace Spacewar.Tests
                 Assert.Equal(0, legs.stepsTaken);
                 fixture.Step(legs, 1);
                 Assert.Equal(1, legs.stepsTaken);
-                while (!legs.finished)
-                {
-                    fixture.Step(legs, 0);
-                    fixture.Step(legs, 1);
-                }
-                fixture.Frame(0.016);
+                fixture.Finish(legs, 0, 1);
                 Assert.Equal("Player 1 + Player 2", BestName("2-r50.run"));
 
                 // Alternate: the players press in turn; the right button out of turn costs a step.
@@ -241,12 +234,7 @@ namespace Spacewar.Tests
                     Assert.Equal(2, turns.stepsTaken);
                 }
                 fixture.Render();
-                while (!turns.finished)
-                {
-                    fixture.Step(turns, 0);
-                    fixture.Step(turns, 1);
-                }
-                fixture.Frame(0.016);
+                fixture.Finish(turns, 0, 1);
                 Assert.Equal("Player 1 + Player 2", BestName("2-alt-r50.run"));
 
                 // Mixed: each team races by the type chosen for it.

@@ -58,11 +58,9 @@ namespace Spacewar.Tests
                 Assert.Equal(100, runner.raceLength);
                 HumanRunner local = GameFixture.Field<List<HumanRunner>>(race, "localRunners")[0];
                 fixture.PassCountdown();
-                while (!runner.finished)
-                    fixture.Step(runner, 0);
-                Assert.Equal(runner.stepsTaken, local.stepsTaken);
                 fixture.Render();
-                fixture.Frame(0.016);
+                fixture.Finish(runner, 0);
+                Assert.Equal(runner.stepsTaken, local.stepsTaken);
                 Assert.Equal(GameState.RaceResults, RunnerGame.GameState);
                 fixture.Render();
             });
