@@ -276,6 +276,13 @@ namespace Spacewar
                 }
             }
 
+            // The countdown, the race clock and the runners stand still while the pause box is
+            // open, so paused time is not counted in any finish time.
+            if (confirmationBox)
+            {
+                return GameState.None;
+            }
+
             // Each runner's own SaveFinishTime decides whether a time is saved, as MultiRunner
             // checks finished itself.
             if (RaceFinished())
@@ -305,8 +312,6 @@ namespace Spacewar
                     raceTimeSpan += elapsedTime;
                 }
             }
-            // The countdown and clock keep running while the pause box is open; only the returned
-            // state changes here.
             return base.Update(time, elapsedTime);
 
         }

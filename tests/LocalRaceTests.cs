@@ -98,9 +98,15 @@ namespace Spacewar.Tests
                 Assert.Equal(2, one.stepsTaken);
                 Assert.Equal(1, two.stepsTaken);
 
-                // Start pauses and again resumes; the race goes on.
+                // Start pauses and again resumes; the race goes on. While paused the clock and
+                // the runners stand still.
                 fixture.Press(Keys.Enter);
                 Assert.True(GameFixture.Field<bool>(GameFixture.Screen, "confirmationBox"));
+                TimeSpan pausedAt = ((RaceScreen)GameFixture.Screen).raceTimeSpan;
+                fixture.Frame(60.0);
+                fixture.Step(one, 0);
+                Assert.Equal(pausedAt, ((RaceScreen)GameFixture.Screen).raceTimeSpan);
+                Assert.Equal(2, one.stepsTaken);
                 fixture.Render();
                 fixture.Press(Keys.Space);
                 Assert.False(GameFixture.Field<bool>(GameFixture.Screen, "confirmationBox"));
