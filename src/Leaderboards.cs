@@ -251,12 +251,13 @@ namespace Spacewar
         /// <summary>
         /// The new time goes in above the first row that is strictly slower, so a tie stays below
         /// the older entry. Example: beating row 3 moves rows 3..23 down to 4..24, drops old row
-        /// 24, and puts the new time at 3. If no row is slower, nothing changes or is saved.
+        /// 24, and puts the new time at 3. If no row is slower, or the table is not loaded, nothing
+        /// changes or is saved.
         /// </summary>
         public static void SaveFastestTime(string fileName, TimeSpan finishTime, string playerName)
         {
             currentFileName = fileName;
-            int fastestTimesIndex = 0;
+            int fastestTimesIndex = -1;
             for (int i = 0; i < RunnerGame.fastestTimeData.Count; i++)
             {
                 if (RunnerGame.BestTimesFileNames[i] == fileName)
@@ -265,6 +266,9 @@ namespace Spacewar
                     break;
                 }
             }
+            // A table that is not loaded takes no time, rather than another table's rows.
+            if (fastestTimesIndex == -1)
+                return;
 
             int index = -1;
             for (int i = 0; i < 25; i++)

@@ -381,9 +381,31 @@ namespace Spacewar
         {
 
             
-            // EndFind is not inside the try block, so a network or privilege error raised here
-            // goes straight up to Update.
-            AvailableNetworkSessionCollection availableSessions = NetworkSession.EndFind(e.AsyncResult);
+            // A network or privilege error raised by EndFind is shown in the box, as one raised
+            // by BeginFind is.
+            AvailableNetworkSessionCollection availableSessions = null;
+            try
+            {
+                availableSessions = NetworkSession.EndFind(e.AsyncResult);
+            }
+            catch (NetworkException ne)
+            {
+                showMessageScreen = true;
+                messageText = "Failed searching for the session.";
+
+                System.Console.WriteLine("Failed to search for session:  " +
+                    ne.Message);
+                return;
+            }
+            catch (GamerPrivilegeException ex)
+            {
+                showMessageScreen = true;
+                messageText = "You do not have permission to search for a session.";
+
+                System.Console.WriteLine("Insufficient privilege to search for session:  " +
+                    ex.Message);
+                return;
+            }
 
             // An empty or null result counts as no match.
             if ((availableSessions != null) && (availableSessions.Count > 0))
