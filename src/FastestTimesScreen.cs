@@ -290,7 +290,7 @@ namespace Spacewar
                     }
                     if (XInputHelper.GamePads[(PlayerIndex)i].BackPressed)
                     {
-                        Leaderboards.DeleteFasetstTimes(fastestTimesIndex);
+                        Leaderboards.DeleteFastestTimes(fastestTimesIndex);
                         confirmationBox = false;
                     }
                 }

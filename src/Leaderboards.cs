@@ -127,10 +127,10 @@ namespace Spacewar
                                 RunnerGame.fastestTimeData.Add(fastestTimes);
                             }
                         }
-                        string filename2 = Path.Combine(container.Path, "CampaignLevelsUnlocked");
-                        if (File.Exists(filename2))
+                        string levelsFileName = Path.Combine(container.Path, "CampaignLevelsUnlocked");
+                        if (File.Exists(levelsFileName))
                         {
-                            using (FileStream stream = File.Open(filename2, FileMode.Open))
+                            using (FileStream stream = File.Open(levelsFileName, FileMode.Open))
                             {
                                 XmlSerializer serializer = new XmlSerializer(typeof(LevelsUnlockedData));
                                 LevelsUnlockedData data = (LevelsUnlockedData)serializer.Deserialize(stream);
@@ -350,7 +350,7 @@ namespace Spacewar
         /// <summary>
         /// Resets one table to default rows in memory, then writes it so the stored file matches.
         /// </summary>
-        public static void DeleteFasetstTimes(int fastestTimesIndex)
+        public static void DeleteFastestTimes(int fastestTimesIndex)
         {
             currentFileName = RunnerGame.BestTimesFileNames[fastestTimesIndex];
 

@@ -46,7 +46,7 @@ namespace Spacewar.Tests
             {
                 fixture.Reset(trial: true);
                 int table = Array.IndexOf(RunnerGame.BestTimesFileNames, "3-alt-r800.run");
-                Leaderboards.DeleteFasetstTimes(table);
+                Leaderboards.DeleteFastestTimes(table);
                 Leaderboards.SaveFastestTime("3-alt-r800.run", TimeSpan.FromSeconds(90), "A");
                 Leaderboards.SaveFastestTime("3-alt-r800.run", TimeSpan.FromSeconds(60), "B");
                 Leaderboards.SaveFastestTime("3-alt-r800.run", TimeSpan.FromSeconds(90), "C");
