@@ -235,8 +235,8 @@ namespace Spacewar
             // once, so later controllers are not polled that frame.
             for (int i = 0; i < 4; i++)
             {
-                bool tempDown = false;
-                bool tempUp = false;
+                bool thumbstickUp = false;
+                bool thumbstickDown = false;
 
                 // This latches each stick so one push moves the selection once. The stick must
                 // come back within ±0.1 before it can move the selection again.
@@ -244,13 +244,13 @@ namespace Spacewar
                 {
                     if (XInputHelper.GamePads[(PlayerIndex)i].ThumbStickLeftY < -0.1)
                     {
-                        tempUp = true;
+                        thumbstickDown = true;
 
                         thumbstickYPressed[i] = true;
                     }
                     else if (XInputHelper.GamePads[(PlayerIndex)i].ThumbStickLeftY > 0.1)
                     {
-                        tempDown = true;
+                        thumbstickUp = true;
 
                         thumbstickYPressed[i] = true;
                     }
@@ -263,13 +263,12 @@ namespace Spacewar
                     }
                 }
 
-                // tempUp feeds the same branch as DownPressed, and tempDown the same branch as
-                // UpPressed. The stick's negative Y therefore acts like D-pad down.
-                if (XInputHelper.GamePads[(PlayerIndex)i].DownPressed || tempUp == true)
+                // The stick's negative Y acts like D-pad down.
+                if (XInputHelper.GamePads[(PlayerIndex)i].DownPressed || thumbstickDown == true)
                 {
                     updateSelection(0);
                 }
-                if (XInputHelper.GamePads[(PlayerIndex)i].UpPressed || tempDown == true)
+                if (XInputHelper.GamePads[(PlayerIndex)i].UpPressed || thumbstickUp == true)
                 {
                     updateSelection(1);
                 }

@@ -233,17 +233,15 @@ namespace Spacewar
 
                 if (!thumbstickXPressed[i])
                 {
-                    // A stick pushed left sets thumbstickRight and pages backward, and pushed
-                    // right pages forward, because the variable names are swapped against their
-                    // use.
+                    // A stick pushed left pages backward, and pushed right pages forward.
                     if (XInputHelper.GamePads[(PlayerIndex)i].ThumbStickLeftX < -.1)
                     {
-                        thumbstickRight = true;
+                        thumbstickLeft = true;
                         thumbstickXPressed[i] = true;
                     }
                     if (XInputHelper.GamePads[(PlayerIndex)i].ThumbStickLeftX > .1)
                     {
-                        thumbstickLeft = true;
+                        thumbstickRight = true;
                         thumbstickXPressed[i] = true;
                     }
                 }
@@ -255,19 +253,19 @@ namespace Spacewar
                     }
                 }
 
-                Boolean thumbsickUp = false;
-                Boolean thumbsickDown = false;
+                Boolean thumbstickUp = false;
+                Boolean thumbstickDown = false;
 
                 if (!thumbstickYPressed[i])
                 {
                     if (XInputHelper.GamePads[(PlayerIndex)i].ThumbStickLeftY < -.1)
                     {
-                        thumbsickDown = true;
+                        thumbstickDown = true;
                         thumbstickYPressed[i] = true;
                     }
                     if (XInputHelper.GamePads[(PlayerIndex)i].ThumbStickLeftY > .1)
                     {
-                        thumbsickUp = true;
+                        thumbstickUp = true;
                         thumbstickYPressed[i] = true;
                     }
                 }
@@ -308,7 +306,7 @@ namespace Spacewar
                     {
                         confirmationBox = true;
                     }
-                    if (XInputHelper.GamePads[(PlayerIndex)i].RightPressed || XInputHelper.GamePads[(PlayerIndex)i].RightShoulderPressed || thumbstickLeft)
+                    if (XInputHelper.GamePads[(PlayerIndex)i].RightPressed || XInputHelper.GamePads[(PlayerIndex)i].RightShoulderPressed || thumbstickRight)
                     {
                         fastestTimesIndex++;
                         if (fastestTimesIndex >= RunnerGame.fastestTimeData.Count)
@@ -321,7 +319,7 @@ namespace Spacewar
                         RunnerGame.raceLength = RunnerGame.raceLengths[fastestTimesIndex % RunnerGame.raceLengths.Length];
                         GetRaceName();
                     }
-                    if (XInputHelper.GamePads[(PlayerIndex)i].LeftPressed || XInputHelper.GamePads[(PlayerIndex)i].LeftShoulderPressed || thumbstickRight)
+                    if (XInputHelper.GamePads[(PlayerIndex)i].LeftPressed || XInputHelper.GamePads[(PlayerIndex)i].LeftShoulderPressed || thumbstickLeft)
                     {
                         fastestTimesIndex--;
                         if (fastestTimesIndex < 0)
@@ -331,7 +329,7 @@ namespace Spacewar
                         RunnerGame.raceLength = RunnerGame.raceLengths[fastestTimesIndex % RunnerGame.raceLengths.Length];
                         GetRaceName();
                     }
-                    if (XInputHelper.GamePads[(PlayerIndex)i].UpPressed || thumbsickUp)
+                    if (XInputHelper.GamePads[(PlayerIndex)i].UpPressed || thumbstickUp)
                     {
                         // Up and Down jump 12 pages, wrapping around. This assumes at least 12
                         // tables exist; a smaller count could leave the index out of range.
@@ -343,7 +341,7 @@ namespace Spacewar
                         RunnerGame.raceLength = RunnerGame.raceLengths[fastestTimesIndex % RunnerGame.raceLengths.Length];
                         GetRaceName();
                     }
-                    if (XInputHelper.GamePads[(PlayerIndex)i].DownPressed || thumbsickDown)
+                    if (XInputHelper.GamePads[(PlayerIndex)i].DownPressed || thumbstickDown)
                     {
                         fastestTimesIndex -= 12;
                         if (fastestTimesIndex < 0)

@@ -169,19 +169,19 @@ namespace Spacewar
                 }
 
 
-				Boolean thumbsickUp = false;
-				Boolean thumbsickDown = false;
+				Boolean thumbstickUp = false;
+				Boolean thumbstickDown = false;
 
 				if (!thumbstickYPressed[i])
 				{
 					if (XInputHelper.GamePads[(PlayerIndex)i].ThumbStickLeftY < -.1)
 					{
-						thumbsickDown = true;
+						thumbstickDown = true;
 						thumbstickYPressed[i] = true;
 					}
 					if (XInputHelper.GamePads[(PlayerIndex)i].ThumbStickLeftY > .1)
 					{
-						thumbsickUp = true;
+						thumbstickUp = true;
 						thumbstickYPressed[i] = true;
 					}
 				}
@@ -193,11 +193,11 @@ namespace Spacewar
 					}
 				}
 
-				if (XInputHelper.GamePads[(PlayerIndex)i].DownPressed || thumbsickDown)
+				if (XInputHelper.GamePads[(PlayerIndex)i].DownPressed || thumbstickDown)
 				{
 					updateSelection(0);
 				}
-				if (XInputHelper.GamePads[(PlayerIndex)i].UpPressed || thumbsickUp)
+				if (XInputHelper.GamePads[(PlayerIndex)i].UpPressed || thumbstickUp)
 				{
 					updateSelection(1);
 				}
