@@ -43,18 +43,18 @@ namespace Spacewar
         public void UpdateNames()
         {
             playerNames = new List<String>();
-            String Pname;
+            String playerName;
             foreach (PlayerIndex pi in playerIndex)
             {
-                Pname = "Player " + ((int)pi + 1);
+                playerName = "Player " + ((int)pi + 1);
                 foreach (SignedInGamer player in Gamer.SignedInGamers)
                 {
                     if (player.PlayerIndex == pi)
                     {
-                        Pname = player.Gamertag;
+                        playerName = player.Gamertag;
                     }
                 }
-                playerNames.Add(Pname);
+                playerNames.Add(playerName);
             }
         }
 

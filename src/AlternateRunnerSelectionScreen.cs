@@ -226,19 +226,19 @@ namespace Spacewar
                 {
                     // A controller may join only if it is not already on some team, so A on
                     // another team does nothing until it leaves with B.
-                    bool result = true;
+                    bool join = true;
                     foreach (AlternateRunnerInfo ari in RunnerGame.alternateRunners)
                     {
                         foreach (PlayerIndex pi in ari.playerIndex)
                         {
                             if ((int)pi == i)
                             {
-                                result = false;
+                                join = false;
                                 break;
                             }
                         }
                     }
-                    if (result)
+                    if (join)
                         RunnerGame.alternateRunners[currentRunnerIndex].playerIndex.Add((PlayerIndex)i);
                 }
                 if (XInputHelper.GamePads[(PlayerIndex)i].BPressed)

@@ -237,27 +237,27 @@ namespace Spacewar
 
                 if (XInputHelper.GamePads[(PlayerIndex)i].BPressed)
                 {
-                    int index = 0;
+                    int teamIndex = 0;
                     foreach (RelayRunnerInfo runnerInfo in runnerInfos)
                     {
-                        int index2 = 0;
+                        int memberIndex = 0;
                         foreach (PlayerIndex j in runnerInfo.playerIndex)
                         {
                             if ((int)j == i)
                             {
-                                // index2 is the leaving player's position, taken before Remove, so
-                                // the same slot is removed from the parallel lists.
+                                // memberIndex is the leaving player's position, taken before Remove,
+                                // so the same slot is removed from the parallel lists.
                                 runnerInfo.playerIndex.Remove((PlayerIndex)i);
-                                runnerInfo.colorIndexes.RemoveAt(index2);
-                                runnerInfo.textureIndexes.RemoveAt(index2);
+                                runnerInfo.colorIndexes.RemoveAt(memberIndex);
+                                runnerInfo.textureIndexes.RemoveAt(memberIndex);
                                 // The preview falls back to the first member. That index stays
                                 // valid only while the team has at least one player.
-                                lastPressedIndex[index] = 0;
+                                lastPressedIndex[teamIndex] = 0;
                                 break;
                             }
-                            index2++;
+                            memberIndex++;
                         }
-                        index++;
+                        teamIndex++;
                     }
                 }
 
@@ -280,10 +280,10 @@ namespace Spacewar
                     }
                 }
 
-                int num = 0;
+                int runnerIndex = 0;
                 foreach (RelayRunnerInfo runnerInfo in runnerInfos)
                 {
-                    int index = 0;
+                    int memberIndex = 0;
                     foreach (PlayerIndex j in runnerInfo.playerIndex)
                     {
                         if ((int)j == i && XInputHelper.GamePads[j].XPressed)
@@ -296,23 +296,23 @@ namespace Spacewar
                             {
                                 runnerInfo.colorIndex = 0;
                             }
-                            runnerInfo.colorIndexes[index]++;
+                            runnerInfo.colorIndexes[memberIndex]++;
 
-                            if (runnerInfo.colorIndexes[index] >= Unlockables.characterColors.Count)
+                            if (runnerInfo.colorIndexes[memberIndex] >= Unlockables.characterColors.Count)
                             {
-                                runnerInfo.colorIndexes[index] = 0;
+                                runnerInfo.colorIndexes[memberIndex] = 0;
                             }
-                            lastPressedIndex[num] = index;
+                            lastPressedIndex[runnerIndex] = memberIndex;
                         }
-                        index++;
+                        memberIndex++;
                     }
-                    num++;
+                    runnerIndex++;
                 }
 
-                num = 0;
+                runnerIndex = 0;
                 foreach (RelayRunnerInfo runnerInfo in runnerInfos)
                 {
-                    int index = 0;
+                    int memberIndex = 0;
                     foreach (PlayerIndex j in runnerInfo.playerIndex)
                     {
                         if ((int)j == i && XInputHelper.GamePads[j].YPressed)
@@ -324,17 +324,17 @@ namespace Spacewar
                                 runnerInfo.textureIndex = 0;
                             }
 
-                            runnerInfo.textureIndexes[index]++;
+                            runnerInfo.textureIndexes[memberIndex]++;
 
-                            if (runnerInfo.textureIndexes[index] >= Unlockables.characters.Count)
+                            if (runnerInfo.textureIndexes[memberIndex] >= Unlockables.characters.Count)
                             {
-                                runnerInfo.textureIndexes[index] = 0;
+                                runnerInfo.textureIndexes[memberIndex] = 0;
                             }
-                            lastPressedIndex[num] = index;
+                            lastPressedIndex[runnerIndex] = memberIndex;
                         }
-                        index++;
+                        memberIndex++;
                     }
-                    num++;
+                    runnerIndex++;
                 }
 
                 // Teams are added to the global RunnerGame lists here, and only non-empty teams
@@ -367,8 +367,8 @@ namespace Spacewar
                 }
             }
 
-            foreach (RelayRunnerInfo x in runnerInfos)
-                x.UpdateName();
+            foreach (RelayRunnerInfo runnerInfo in runnerInfos)
+                runnerInfo.UpdateName();
 
             return base.Update(time, elapsedTime);
         }

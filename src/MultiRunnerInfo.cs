@@ -32,21 +32,21 @@ namespace Spacewar
 
             foreach (PlayerIndex pi in playerIndex)
             {
-                String Pname = "Player " + ((int)pi + 1);
+                String playerName = "Player " + ((int)pi + 1);
                 foreach (SignedInGamer player in Gamer.SignedInGamers)
                 {
                     if (player.PlayerIndex == pi)
                     {
-                        Pname = player.Gamertag;
+                        playerName = player.Gamertag;
                     }
                 }
                 if (name == "")
                 {
-                    name = Pname;
+                    name = playerName;
                 }
                 else
                 {
-                    name = name + " + " + Pname;
+                    name = name + " + " + playerName;
                 }
             }
             return name;

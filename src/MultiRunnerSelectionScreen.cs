@@ -292,8 +292,8 @@ namespace Spacewar
 
             // Names are rebuilt after joins and leaves, so the next Render splits an up-to-date
             // name.
-            foreach (MultiRunnerInfo x in RunnerGame.multiRunners)
-                x.UpdateName();
+            foreach (MultiRunnerInfo runnerInfo in RunnerGame.multiRunners)
+                runnerInfo.UpdateName();
 
             return base.Update(time, elapsedTime);
         }

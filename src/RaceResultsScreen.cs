@@ -161,7 +161,7 @@ namespace Spacewar
             SpriteBatch.DrawString(RunnerGame.mainFont, raceType + RunnerGame.raceLength, new Vector2(500, 75), Color.White);
             Vector2 pos = new Vector2(175, 100);
 
-            int c;
+            int place;
             foreach (HumanRunnerInfo info in RunnerGame.humanRunners)
             {
                 if (info.isPlaying)
@@ -170,17 +170,17 @@ namespace Spacewar
                     // "DNF" below.
                     if (info.finishTime != TimeSpan.Zero)
                     {
-                        c = 0;
+                        place = 0;
                         // A runner's place is its index in the sorted list. Reference equality is
                         // used to find it.
-                        foreach (RunnerInfo finshed in allRunners)
+                        foreach (RunnerInfo ranked in allRunners)
                         {
-                            if (finshed == info)
+                            if (ranked == info)
                             {
-                                SpriteBatch.DrawString(RunnerGame.mainFont, places[c], pos, Color.White);
+                                SpriteBatch.DrawString(RunnerGame.mainFont, places[place], pos, Color.White);
                                 break;
                             }
-                            c++;
+                            place++;
                         }
                     }
                     pos.Y += 25;
@@ -217,15 +217,15 @@ namespace Spacewar
                 {
                     if (info.finishTime != TimeSpan.Zero)
                     {
-                        c = 0;
-                        foreach (RunnerInfo finshed in allRunners)
+                        place = 0;
+                        foreach (RunnerInfo ranked in allRunners)
                         {
-                            if (finshed == info)
+                            if (ranked == info)
                             {
-                                SpriteBatch.DrawString(RunnerGame.mainFont, places[c], pos, Color.White);
+                                SpriteBatch.DrawString(RunnerGame.mainFont, places[place], pos, Color.White);
                                 break;
                             }
-                            c++;
+                            place++;
                         }
                     }
                     pos.Y += 25;
@@ -260,15 +260,15 @@ namespace Spacewar
                 {
                     if (info.finishTime != TimeSpan.Zero)
                     {
-                        c = 0;
-                        foreach (RunnerInfo finshed in allRunners)
+                        place = 0;
+                        foreach (RunnerInfo ranked in allRunners)
                         {
-                            if (finshed == info)
+                            if (ranked == info)
                             {
-                                SpriteBatch.DrawString(RunnerGame.mainFont, places[c], pos, Color.White);
+                                SpriteBatch.DrawString(RunnerGame.mainFont, places[place], pos, Color.White);
                                 break;
                             }
-                            c++;
+                            place++;
                         }
                     }
                     pos.Y += 25;
@@ -301,15 +301,15 @@ namespace Spacewar
                 {
                     if (info.finishTime != TimeSpan.Zero)
                     {
-                        c = 0;
-                        foreach (RunnerInfo finshed in allRunners)
+                        place = 0;
+                        foreach (RunnerInfo ranked in allRunners)
                         {
-                            if (finshed == info)
+                            if (ranked == info)
                             {
-                                SpriteBatch.DrawString(RunnerGame.mainFont, places[c], pos, Color.White);
+                                SpriteBatch.DrawString(RunnerGame.mainFont, places[place], pos, Color.White);
                                 break;
                             }
-                            c++;
+                            place++;
                         }
                     }
                     pos.Y += 25;
@@ -370,15 +370,15 @@ namespace Spacewar
             {
                 if(info.finishTime != TimeSpan.Zero)
                 {
-                    c = 0;
-                    foreach (RunnerInfo finshed in allRunners)
+                    place = 0;
+                    foreach (RunnerInfo ranked in allRunners)
                     {
-                        if (finshed == info)
+                        if (ranked == info)
                         {
-                            SpriteBatch.DrawString(RunnerGame.mainFont, places[c], pos, Color.White);
+                            SpriteBatch.DrawString(RunnerGame.mainFont, places[place], pos, Color.White);
                             break;
                         }
-                        c++;
+                        place++;
                     }
                 }
                 pos.Y += 25;
