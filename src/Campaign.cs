@@ -81,7 +81,7 @@ namespace Spacewar
 
             computerCharacters.Add(new CampaignComputer("A Girl", "You're in kindergarten and you're\nenjoying recess.\nA girl tries to kiss you.\nShe has cooties. Run.", "Katie", Color.Firebrick, 9, "grass", 100, false, .05));
 
-            computerCharacters.Add(new CampaignComputer("Bean", "With the price of gas rising\npeople are considering\nalternative sources for energy.\nYou people are so stupid.\nJust eat your broccoli.", "Bean", new Color((byte)75, (byte)50, (byte)50), 1.5f, "cement", 100, true, .001));
+            computerCharacters.Add(new CampaignComputer("Bean", "With the price of gas rising\npeople are considering\nalternative sources for energy.\nYou people are so stupid.\nJust eat your broccoli.", "Bean", new Color(75, 50, 50), 1.5f, "cement", 100, true, .001));
 
             computerCharacters.Add(new CampaignComputer("Pirates", "Pirate: ARRR. Walk the plank.\nYou: Ok. I can walk on water!\nKW: Yo playername, I'm really happy\nfor you, I'mma let you finish but\nJesus had one of the best walks\non water of all time. Of all time!", "Pirate", Color.PapayaWhip, 1.5f, "water", 100, true, .05));
 

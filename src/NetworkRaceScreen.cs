@@ -171,12 +171,6 @@ namespace Spacewar
             if (initialized && networkSession != null && networkSession.SessionState == NetworkSessionState.Playing)
             {
                 // Lobby has ended, the game can now begin!
-                // If we are hosting this session, look up the host.
-                if (networkSession.IsHost)
-                {
-                    NetworkGamer host = networkSession.Host;
-                }
-
                 // Update human racers
                 foreach (HumanRunner runner in localRunners)
                 {

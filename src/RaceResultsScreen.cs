@@ -201,7 +201,7 @@ namespace Spacewar
                         // Steps per second is race length over seconds, so 100 steps in 12.5 s
                         // gives 8. Padding to 18 before cutting 12 characters gives a fixed width
                         // and keeps Substring in range for short numbers.
-                        SpriteBatch.DrawString(RunnerGame.scoreFont, (((double)(RunnerGame.raceLength) / (info.finishTime.TotalMilliseconds / 1000))).ToString().PadRight(18, ' ').Substring(0, 12), pos, Color.White);
+                        SpriteBatch.DrawString(RunnerGame.scoreFont, (RunnerGame.raceLength / (info.finishTime.TotalMilliseconds / 1000)).ToString().PadRight(18, ' ').Substring(0, 12), pos, Color.White);
                     }
                     // Each entrant takes the next 225-pixel column, and Y goes back to the top
                     // row.
@@ -210,7 +210,6 @@ namespace Spacewar
                 }
             }
 
-            int index = 1;
             foreach (MultiRunnerInfo info in RunnerGame.multiRunners)
             {
                 if (info.playerIndex.Count > 0)
@@ -246,14 +245,12 @@ namespace Spacewar
                     {
                         SpriteBatch.DrawString(RunnerGame.scoreFont, String.Format("{0:000}:{1:00}:{2:00}:{3:00}.{4:000}", info.finishTime.Days, info.finishTime.Hours, info.finishTime.Minutes, info.finishTime.Seconds, info.finishTime.Milliseconds), pos, Color.White);
                         pos.Y += 25;
-                        SpriteBatch.DrawString(RunnerGame.scoreFont, (((double)(RunnerGame.raceLength) / (info.finishTime.TotalMilliseconds / 1000))).ToString().PadRight(18, ' ').Substring(0, 12), pos, Color.White);
+                        SpriteBatch.DrawString(RunnerGame.scoreFont, (RunnerGame.raceLength / (info.finishTime.TotalMilliseconds / 1000)).ToString().PadRight(18, ' ').Substring(0, 12), pos, Color.White);
                     }
-                    index++;
                     pos.X += 225;
                     pos.Y = 100;
                 }
             }
-            index = 1;
             foreach (AlternateRunnerInfo info in RunnerGame.alternateRunners)
             {
                 if (info.playerIndex.Count > 0)
@@ -287,14 +284,12 @@ namespace Spacewar
                     {
                         SpriteBatch.DrawString(RunnerGame.scoreFont, String.Format("{0:000}:{1:00}:{2:00}:{3:00}.{4:000}", info.finishTime.Days, info.finishTime.Hours, info.finishTime.Minutes, info.finishTime.Seconds, info.finishTime.Milliseconds), pos, Color.White);
                         pos.Y += 25;
-                        SpriteBatch.DrawString(RunnerGame.scoreFont, (((double)(RunnerGame.raceLength) / (info.finishTime.TotalMilliseconds / 1000))).ToString().PadRight(18, ' ').Substring(0, 12), pos, Color.White);
+                        SpriteBatch.DrawString(RunnerGame.scoreFont, (RunnerGame.raceLength / (info.finishTime.TotalMilliseconds / 1000)).ToString().PadRight(18, ' ').Substring(0, 12), pos, Color.White);
                     }
-                    index++;
                     pos.X += 225;
                     pos.Y = 100;
                 }
             }
-            index = 1;
             foreach (RelayRunnerInfo info in RunnerGame.relayRunners)
             {
                 if (info.playerIndex.Count > 0)
@@ -358,14 +353,12 @@ namespace Spacewar
                     {
                         SpriteBatch.DrawString(RunnerGame.scoreFont, String.Format("{0:000}:{1:00}:{2:00}:{3:00}.{4:000}", info.finishTime.Days, info.finishTime.Hours, info.finishTime.Minutes, info.finishTime.Seconds, info.finishTime.Milliseconds), pos, Color.White);
                         pos.Y += 25;
-                        SpriteBatch.DrawString(RunnerGame.scoreFont, (((double)(RunnerGame.raceLength) / (info.finishTime.TotalMilliseconds / 1000))).ToString().PadRight(18, ' ').Substring(0, 12), pos, Color.White);
+                        SpriteBatch.DrawString(RunnerGame.scoreFont, (RunnerGame.raceLength / (info.finishTime.TotalMilliseconds / 1000)).ToString().PadRight(18, ' ').Substring(0, 12), pos, Color.White);
                     }
-                    index++;
                     pos.X += 225;
                     pos.Y = 100;
                 }
             }
-            index = 1;
             foreach (ComputerRunnerInfo info in RunnerGame.computerRunners)
             {
                 if(info.finishTime != TimeSpan.Zero)
@@ -398,7 +391,7 @@ namespace Spacewar
                 {
                     SpriteBatch.DrawString(RunnerGame.scoreFont, String.Format("{0:000}:{1:00}:{2:00}:{3:00}.{4:000}", info.finishTime.Days, info.finishTime.Hours, info.finishTime.Minutes, info.finishTime.Seconds, info.finishTime.Milliseconds), pos, Color.White);
                     pos.Y += 25;
-                    SpriteBatch.DrawString(RunnerGame.scoreFont, (((double)(RunnerGame.raceLength) / (info.finishTime.TotalMilliseconds / 1000))).ToString().PadRight(18, ' ').Substring(0, 12), pos, Color.White);
+                    SpriteBatch.DrawString(RunnerGame.scoreFont, (RunnerGame.raceLength / (info.finishTime.TotalMilliseconds / 1000)).ToString().PadRight(18, ' ').Substring(0, 12), pos, Color.White);
                 }
                 pos.X += 225;
                 pos.Y = 100;
@@ -431,8 +424,8 @@ namespace Spacewar
                     pos.X += 225;
                     // Rates of .01 or below are shown as text instead of a long fractional number.
                     // Here 15 characters are kept, against 12 in the runner columns.
-                    if ((double)(RunnerGame.raceLength) / (double.Parse(RunnerGame.fastestTimeData[fastestTimesIndex].FinishTime[i]) / 1000) > .01)
-                        SpriteBatch.DrawString(RunnerGame.scoreFont, (((double)(RunnerGame.raceLength) / (double.Parse(RunnerGame.fastestTimeData[fastestTimesIndex].FinishTime[i]) / 1000))).ToString().PadRight(18, ' ').Substring(0, 15), pos, Color.White);
+                    if (RunnerGame.raceLength / (double.Parse(RunnerGame.fastestTimeData[fastestTimesIndex].FinishTime[i]) / 1000) > .01)
+                        SpriteBatch.DrawString(RunnerGame.scoreFont, (RunnerGame.raceLength / (double.Parse(RunnerGame.fastestTimeData[fastestTimesIndex].FinishTime[i]) / 1000)).ToString().PadRight(18, ' ').Substring(0, 15), pos, Color.White);
                     else
                         SpriteBatch.DrawString(RunnerGame.scoreFont, "less than .01", pos, Color.White);
                     pos.X += 275;

@@ -174,14 +174,14 @@ namespace Spacewar
                     }
         }
         public override void Draw(SpriteBatch spriteBatch)
-        {for (int i = 0; i < (playerIndex.Count); i++)
+        {for (int i = 0; i < playerIndex.Count; i++)
             {
                 // Players not currently running are drawn at their own progress along the track.
                 if (i != currentPlayer)
                 {
                     // Each waiting player is offset by the shares before them; example 50 steps, 2
                     // players, player 1 with 0 steps sits at the halfway mark.
-                    float distance = startPosition.X + raceDistance * ((float)(relayStepsTaken[i] + (raceLength / playerIndex.Count * i)) / (float)raceLength);
+                    float distance = startPosition.X + raceDistance * ((float)(relayStepsTaken[i] + (raceLength / playerIndex.Count * i)) / raceLength);
                     // A player who has run a full share is drawn finished with their split, which
                     // relies on splits holding an entry for that index.
                     if (relayStepsTaken[i] >= raceLength / playerIndex.Count)

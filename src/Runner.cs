@@ -169,7 +169,7 @@ namespace Spacewar
         {
             // Example: start X 100, finish X 900, 25 of 50 steps puts X at 100 + 800 * 0.5 = 500.
             // raceLength of zero would divide by zero.
-            position.X = startPosition.X + raceDistance * ((float)stepsTaken / (float)raceLength);
+            position.X = startPosition.X + raceDistance * ((float)stepsTaken / raceLength);
         }
     }
 }

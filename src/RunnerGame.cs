@@ -537,8 +537,6 @@ namespace Spacewar
         // Set initial render target and depth buffer support for scaling
         private void BeginDrawScaling()
         {
-            PresentationParameters pp = graphics.GraphicsDevice.PresentationParameters;
-
             if (enableDrawScaling && drawBuffer != null)
             {
                 graphics.GraphicsDevice.SetRenderTarget(drawBuffer);
@@ -560,7 +558,7 @@ namespace Spacewar
 
             // Fit the game frame into the back buffer, keeping its aspect ratio, and center it.
 
-            float windowAspectRatio = (float)pp.BackBufferWidth / (float)pp.BackBufferHeight;
+            float windowAspectRatio = (float)pp.BackBufferWidth / pp.BackBufferHeight;
             float gameAspectRatio = 16.0f / 9.0f;
 
             // Worked numbers. For 1024x768, the ratio 1.33 is at most 1.78, so height = 1024 /
@@ -575,7 +573,7 @@ namespace Spacewar
             {
                 // Back buffer is narrower than game frame. Win on width. In this case,
                 // just take the full back buffer width and center vertically.
-                int height = (int)((float)pp.BackBufferWidth / gameAspectRatio + 0.5f);
+                int height = (int)(pp.BackBufferWidth / gameAspectRatio + 0.5f);
                 int y = (pp.BackBufferHeight - height) / 2;
 
                 destRect = new Rectangle(0, y, pp.BackBufferWidth, height);
@@ -583,7 +581,7 @@ namespace Spacewar
             else
             {
                 // Back buffer is wider than game frame. Win on height.
-                int width = (int)((float)pp.BackBufferHeight * gameAspectRatio + 0.5f);
+                int width = (int)(pp.BackBufferHeight * gameAspectRatio + 0.5f);
                 int x = (pp.BackBufferWidth - width) / 2;
 
                 destRect = new Rectangle(x, 0, width, pp.BackBufferHeight);

@@ -41,7 +41,7 @@ namespace Spacewar
                 throw new ArgumentNullException("packetWriter");
 
             // Order on the wire: the int 1 first, then StepsTaken.
-            packetWriter.Write((int)1);
+            packetWriter.Write(1);
             packetWriter.Write(StepsTaken);
         }
     }
