@@ -54,7 +54,7 @@ namespace Spacewar
             {
                 // && binds tighter than ||, so a zero timeout never expires, but A on pad one or
                 // two still skips the splash.
-                if (this.timeout != 0 && time.TotalSeconds > this.endTime || XInputHelper.GamePads[0].APressed || XInputHelper.GamePads[PlayerIndex.Two].APressed)
+                if (this.timeout != 0 && time.TotalSeconds > this.endTime || XInputHelper.GamePads[PlayerIndex.One].APressed || XInputHelper.GamePads[PlayerIndex.Two].APressed)
                 {
                     return this.nextState;
                 }

@@ -312,7 +312,7 @@ namespace Spacewar
             try
             {
                 asyncResult = NetworkSession.BeginCreate(sessionType, 1,
-                    16, null, null);
+                    NetworkRaceScreen.MaximumPlayers, null, null);
 
                 showMessageScreen = true;
                 messageText = "Creating a session...";
