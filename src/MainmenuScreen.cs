@@ -9,7 +9,7 @@ using Microsoft.Xna.Framework.Storage;
 namespace Spacewar
 {
 	/// <summary>
-	/// This is the sreen for the main game menue it has the options for racing, multiplayer, and credits.
+	/// This is the screen for the main game menu; it has the options for racing, multiplayer, and credits.
 	/// </summary>
 	public class MainmenuScreen : Screen
 	{

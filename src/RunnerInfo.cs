@@ -99,7 +99,7 @@ namespace Spacewar
 
         /// <summary>
         /// The IComparer interface requires a separate implementation for
-        /// achieveing different sort orders.
+        /// achieving different sort orders.
         /// </summary>
         /// <returns></returns>
         public static IComparer SortPlaces()
